@@ -108,7 +108,7 @@ public class MoveWaypoint : ActivableMonoBehaviour {
 		} else {
 			GameManager.Instance.Connect (waypoint);
 		}
-		waypoint.UpdateWaypointPos (transform.position, reparenting: true);
+		waypoint.UpdateWaypointPos (transform.position, recalculateEnemiesNextWpt: true);
 		GameManager.Instance.ElementOrEnemyMovementFinished ();
 
 		UpdateMoveDirectionSpritePosition ();
