@@ -50,7 +50,7 @@ public class PlayerDataSaveLoad {
     /// </summary>
     private PlayerDataSaveLoad()
     { 
-		if (new FileInfo (GetPersistentDataPath () + "\\" + PlayerDataFileName).Exists) { 
+		if (new FileInfo (GetPersistentDataPath () + "/" + PlayerDataFileName).Exists) { 
 			LoadPlayerData(); 
 			if (playerData.bools [bool_SaveEachLevelClearedStatusPatchApplied] == false) {
 				ApplySaveEachLevelClearedStatusPatch (); 
@@ -147,7 +147,7 @@ public class PlayerDataSaveLoad {
 			ICryptoTransform rijnEncr = rijn.CreateEncryptor(rijn.Key, rijn.IV);  
 
 			try{
-				using (FileStream fstream = new FileStream(GetPersistentDataPath () + "\\" + PlayerDataFileName, FileMode.Create, FileAccess.Write))  
+				using (FileStream fstream = new FileStream(GetPersistentDataPath () + "/" + PlayerDataFileName, FileMode.Create, FileAccess.Write))  
 				using (CryptoStream csEncrypt = new CryptoStream(fstream, rijnEncr, CryptoStreamMode.Write))  
 				using (StreamWriter swEncrypt = new StreamWriter(csEncrypt))  
 				{   
@@ -158,7 +158,7 @@ public class PlayerDataSaveLoad {
 				string internalPath = GetWritableInternalPath (); 
 				PlayerPreferences.SetCannotWriteToPersistentDataPath (true);
 				PlayerPreferences.SetInternalDataPath (internalPath);
-				using (FileStream fstream = new FileStream(internalPath + "\\" + PlayerDataFileName, FileMode.Create, FileAccess.Write))  
+				using (FileStream fstream = new FileStream(internalPath + "/" + PlayerDataFileName, FileMode.Create, FileAccess.Write))  
 				using (CryptoStream csEncrypt = new CryptoStream(fstream, rijnEncr, CryptoStreamMode.Write))  
 				using (StreamWriter swEncrypt = new StreamWriter(csEncrypt))  
 				{   
@@ -179,7 +179,7 @@ public class PlayerDataSaveLoad {
 
 			// Reads from whichever path GetPersistentDataPath reports, including the internal one
 			// after a failed write.
-			using (FileStream fstream = new FileStream(GetPersistentDataPath () + "\\" + PlayerDataFileName, FileMode.Open, FileAccess.Read))  
+			using (FileStream fstream = new FileStream(GetPersistentDataPath () + "/" + PlayerDataFileName, FileMode.Open, FileAccess.Read))  
 			using (CryptoStream csDecrypt = new CryptoStream(fstream, rijnDecr, CryptoStreamMode.Read))  
 			using (StreamReader srDecrypt = new StreamReader(csDecrypt))  
 			{  

@@ -1,0 +1,19 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class LevelAreaTests
+{
+	[Fact]
+	public void PointOutsideTheHullComesBackOnItsClosestEdgeOrCorner()
+	{
+		TestGame.Fresh();
+		var area = new GameObject("LevelArea").AddComponent<LevelArea>();
+		Scenes.Set(area, "hullPoints", new List<Vector3> { new Vector3(0, 0, 0), new Vector3(2, 0, 0), new Vector3(2, 0, 2), new Vector3(0, 0, 2) });
+
+		Assert.Equal(new Vector3(1, 0, 1), area.GetPointInLevelArea(new Vector3(1, 0, 1)));
+		Assert.Equal(new Vector3(2, 0, 1), area.GetPointInLevelArea(new Vector3(3, 0, 1)));
+		Assert.Equal(new Vector3(1.5f, 0, 0), area.GetPointInLevelArea(new Vector3(1.5f, 0, -4)));
+		Assert.Equal(new Vector3(2, 0, 2), area.GetPointInLevelArea(new Vector3(3, 0, 4)));
+	}
+}
