@@ -87,9 +87,10 @@ public class Session
 	public static void Pinch(float distance)
 	{
 		var center = new Vector2(Screen.width / 2f, Screen.height / 2f);
+		var half = new Vector2(100 + Math.Max(0, -distance) / 2f, 0);
 		Input.SetTouches(
-			new Touch { position = center - new Vector2(200, 0), deltaPosition = new Vector2(distance / 2f, 0) },
-			new Touch { position = center + new Vector2(200, 0), deltaPosition = new Vector2(-distance / 2f, 0) });
+			new Touch { position = center - half, deltaPosition = new Vector2(distance / 2f, 0) },
+			new Touch { position = center + half, deltaPosition = new Vector2(-distance / 2f, 0) });
 		Host.Frame();
 		Input.SetTouches();
 		Host.Frame();

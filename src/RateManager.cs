@@ -2,7 +2,7 @@ using System.Collections;
 using UnityEngine;
 
 /// <summary>
-/// Shows the rating prompt once the player has cleared minLevelForPrompt.
+/// Shows the rating prompt, a child panel, once the player has cleared minLevelForPrompt.
 /// </summary>
 public class RateManager : MonoBehaviour {
 	public static RateManager Instance;
@@ -13,7 +13,14 @@ public class RateManager : MonoBehaviour {
 	private GameObject panel;
 
 	void Awake () {
-		Instance = this;
+		// As with SoundManager, the first instance survives scene loads, so a prompt opened as a
+		// level ends shows over the next scene; later copies remove themselves.
+		if(Instance == null) {
+			Instance = this;
+			DontDestroyOnLoad (gameObject);
+		} else {
+			Destroy (gameObject);
+		}
 	}
 
 	public void OpenPanel (float delay) {
