@@ -117,7 +117,7 @@ public class MainMenuManager : MonoBehaviour
 
 	public void ToggleLevelSelect()
 	{
-		if (IsPanelHidden (gameQuitPanel) && IsPanelHidden (levelSelectPanel)) 
+		if (IsPanelHidden (gameQuitPanel)) 
 		{
 			SoundManager.Instance.PlayMenuClick (false);
 

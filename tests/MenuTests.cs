@@ -135,14 +135,14 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void LevelSelectOpensEscapeClosesItAndItHoldsOffContinue()
+	public void LevelSelectOpensAndClosesByToggleOrEscapeAndHoldsOffContinue()
 	{
 		Session session = Menu();
 		Assert.Contains("open panels: LevelSelectPanel", session.Execute("click MainMenuManager.ToggleLevelSelect"));
 		Assert.Contains("open panels: none", session.Execute("key Escape"));
 		Assert.Contains("open panels: LevelSelectPanel", session.Execute("click MainMenuManager.ToggleLevelSelect"));
 		Assert.StartsWith("scene 0 ", session.Execute("click MainMenuManager.ContinueGame"));
-		Assert.Contains("open panels: none", session.Execute("key Escape"));
+		Assert.Contains("open panels: none", session.Execute("click MainMenuManager.ToggleLevelSelect"));
 		Assert.Empty(Host.Errors);
 	}
 
