@@ -21,7 +21,7 @@ namespace UnityEngine
 		internal static void Reset() { time = deltaTime = 0f; frameCount = 0; }
 	}
 
-	public enum KeyCode { None = 0, Escape = 27, Space = 32, Return = 13 }
+	public enum KeyCode { None = 0, Escape = 27 }
 
 	public struct Touch
 	{
@@ -298,7 +298,6 @@ namespace UnityEngine
 	/// <summary>Plays nothing; remembers and logs what it was asked to play.</summary>
 	public class AudioSource : Behaviour
 	{
-		public AudioClip clip;
 		public float volume = 1f, pitch = 1f, spatialBlend;
 		public bool loop;
 		public AudioClip lastPlayed;
@@ -308,15 +307,12 @@ namespace UnityEngine
 			lastPlayed = oneShot;
 			Debug.Log("sound: " + oneShot?.name);
 		}
-
-		public void Play() => lastPlayed = clip;
 	}
 
 	public class ParticleSystem : Component
 	{
 		public bool isPlaying;
 		public void Play() => isPlaying = true;
-		public void Stop() => isPlaying = false;
 		public ShapeModule shape => new ShapeModule();
 		public EmissionModule emission => new EmissionModule();
 
@@ -334,10 +330,7 @@ namespace UnityEngine
 		public float drag;
 	}
 
-	public class Renderer : Component
-	{
-		public bool enabled = true;
-	}
+	public class Renderer : Component { }
 
 	public class MeshRenderer : Renderer { }
 	public class SkinnedMeshRenderer : Renderer { }

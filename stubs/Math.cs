@@ -13,7 +13,6 @@ namespace UnityEngine
 		public float sqrMagnitude => x * x + y * y;
 		public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
 		public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
-		public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
 		public static bool operator ==(Vector2 a, Vector2 b) => (a - b).sqrMagnitude < 1e-10f;
 		public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
 		public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
@@ -55,7 +54,6 @@ namespace UnityEngine
 		public static Vector3 Cross(Vector3 a, Vector3 b) =>
 			new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
 		public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
-		public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
 		public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
 		public static Vector3 Project(Vector3 v, Vector3 onNormal)
 		{
@@ -196,7 +194,6 @@ namespace UnityEngine
 		public static void InitState(int seed) { generator = new System.Random(seed); }
 		/// <summary>max is excluded.</summary>
 		public static int Range(int min, int max) => max <= min ? min : generator.Next(min, max);
-		public static float Range(float min, float max) => min + (float)generator.NextDouble() * (max - min);
 	}
 
 	public struct Color
@@ -207,10 +204,8 @@ namespace UnityEngine
 		public static Color black => new Color(0, 0, 0);
 		public static Color red => new Color(1, 0, 0);
 		public static Color green => new Color(0, 1, 0);
-		public static Color blue => new Color(0, 0, 1);
 		public static Color cyan => new Color(0, 1, 1);
 		public static Color magenta => new Color(1, 0, 1);
-		public static Color yellow => new Color(1, 0.92f, 0.016f);
 		public static Color operator *(float d, Color c) => new Color(c.r * d, c.g * d, c.b * d, c.a * d);
 		public static Color operator *(Color c, float d) => d * c;
 		public static bool operator ==(Color a, Color b) =>

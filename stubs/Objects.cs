@@ -56,8 +56,6 @@ namespace UnityEngine
 
 		public string tag = "Untagged";
 
-		public GameObject() : this("New Game Object") { }
-
 		public GameObject(string name)
 		{
 			this.name = name;
@@ -78,8 +76,6 @@ namespace UnityEngine
 			if (wasActive && !activeInHierarchy) Host.Deactivated(this);
 			if (!wasActive && activeInHierarchy) Host.Activated(this);
 		}
-
-		public bool CompareTag(string t) => tag == t;
 
 		public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
@@ -164,12 +160,9 @@ namespace UnityEngine
 		public Coroutine StartCoroutine(IEnumerator routine) => Host.StartCoroutine(this, routine);
 		public void StopAllCoroutines() => Host.StopCoroutines(this);
 		public void Invoke(string methodName, float time) => Host.ScheduleInvoke(this, methodName, time);
-		public void CancelInvoke() => Host.CancelInvokes(this);
 	}
 
-	public enum Space { World, Self }
-
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		[NonSerialized] internal Transform parentField;
 		[NonSerialized] internal readonly List<Transform> children = new List<Transform>();
@@ -190,7 +183,6 @@ namespace UnityEngine
 		public Transform root => parentField == null ? this : parentField.root;
 		public int childCount => children.Count;
 		public Transform GetChild(int index) => children[index];
-		public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
 
 		public void SetParent(Transform newParent) => SetParent(newParent, true);
 		public void SetParent(Transform newParent, bool worldPositionStays)
@@ -240,14 +232,9 @@ namespace UnityEngine
 			if (direction.sqrMagnitude > 1e-10f) rotation = Quaternion.LookRotation(direction);
 		}
 
-		public void Rotate(Vector3 eulers) => Rotate(eulers, Space.Self);
-		public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z), Space.Self);
-		public void Rotate(Vector3 eulers, Space relativeTo)
-		{
-			Quaternion q = Quaternion.Euler(eulers);
-			if (relativeTo == Space.Self) localRotation = localRotation * q;
-			else rotation = q * rotation;
-		}
+		/// <summary>Turns by Euler angles about the object's own axes.</summary>
+		public void Rotate(Vector3 eulers) => localRotation = localRotation * Quaternion.Euler(eulers);
+		public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
 
 		public Transform Find(string childName) => children.FirstOrDefault(c => c.name == childName);
 	}
