@@ -268,7 +268,6 @@ namespace UnityEngine
 		public void Attach(string name, Action<bool> effect, float length = 0.25f) => clips[name] = (length, effect);
 
 		public bool GetBool(string name) => bools.TryGetValue(name, out bool v) && v;
-		public bool IsTriggerSet(string name) => triggers.Contains(name);
 		public void SetBool(string name, bool value) { bools[name] = value; Run(name, value); }
 		public void SetTrigger(string name) { triggers.Add(name); state = name; Run(name, true); }
 		public void SetTrigger(int hash) => SetTrigger(names[hash]);
