@@ -85,14 +85,15 @@ public class CameraController : MonoBehaviour {
         if (GameManager.DoLevelIntro && !introDone) {
 
             if (GameManager.Instance.IsMainMenu()) {
-                // The main menu eases toward startFOV instead of decreasing linearly. The 0.05
-                // tolerance below ends this ease.
-                myCamera.fieldOfView = Mathf.Lerp(myCamera.fieldOfView, startFOV, 0.1f * introFOVSpeed * Time.deltaTime);
+                // The main menu eases the FOV and the position toward their targets by the same
+                // fraction instead of moving linearly. The 0.05 tolerance below ends this ease.
+                float introEase = 0.1f * introFOVSpeed * Time.deltaTime;
+                myCamera.fieldOfView = Mathf.Lerp(myCamera.fieldOfView, startFOV, introEase);
+                transform.position = Vector3.Lerp(transform.position, targetPosition, introEase);
             } else {
                 myCamera.fieldOfView -= introFOVSpeed * Time.deltaTime;
+                transform.position += transformToTargetNormalized * introPositionSpeed * Time.deltaTime;
             }
-
-            transform.position += transformToTargetNormalized * introPositionSpeed * Time.deltaTime;
 
             if (myCamera.fieldOfView < startFOV || Mathf.Abs(myCamera.fieldOfView - startFOV)<0.05f) {
                 myCamera.fieldOfView = startFOV;

@@ -42,9 +42,9 @@ public class Collectible : MonoBehaviour {
 		}
 
 		modelTransform.Rotate (0f, rotationSpeed * Time.deltaTime, 0f);
-		// Adds a sine offset each frame rather than setting it, so the bob drifts with frame rate;
-		// Initialize resets the base height.
-		modelTransform.position += up * verticalOscillationAmplitude * Mathf.Sin (Time.time * verticalOscillationSpeed);
+		// The sine offset is set from the base height that Initialize gives, so the bob keeps its
+		// amplitude and centre at any frame rate.
+		modelTransform.position = transform.position + (0.25f + verticalOscillationAmplitude * Mathf.Sin (Time.time * verticalOscillationSpeed)) * up;
 	}
 
 

@@ -23,8 +23,8 @@ public static class DirectionUtils
 
 	public static Direction GetDirection(Quaternion rotation)
 	{
-		// Each 90 degrees of yaw is one step, so 180 gives 2.
-		return (Direction)Mathf.RoundToInt((rotation.eulerAngles.y % 360) / 90.0f);
+		// Each 90 degrees of yaw is one step, so 180 gives 2; 315 and above round to 4, which is 0.
+		return (Direction)(Mathf.RoundToInt((rotation.eulerAngles.y % 360) / 90.0f) % 4);
 	}
 
 	public static Vector3 GetDirectionVector3(Direction dir)

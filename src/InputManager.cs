@@ -57,7 +57,8 @@ public class InputManager : MonoBehaviour
         {
             mouseMovement = Vector3.zero;
             // After a pinch, the next single-touch frame is handled like a fresh press so the pan
-            // does not jump from the old finger position.
+            // does not jump from the old finger position; that press counts as moved, so its
+            // release is no tap.
             if (!doubleTouch) doubleTouch = true;
             Touch touchZero = Input.GetTouch(0);
             Touch touchOne = Input.GetTouch(1);
@@ -77,7 +78,7 @@ public class InputManager : MonoBehaviour
         if (Input.GetMouseButtonDown(0) || doubleTouch)
         {
             previousMousePosition = startMousePosition = Input.mousePosition;
-            cameraMoved = false;
+            cameraMoved = !Input.GetMouseButtonDown(0);
             doubleTouch = false;
             mouseMovement = Vector3.zero;
         }

@@ -25,9 +25,9 @@ public class LevelArea : MonoBehaviour
 
 	private void Start()
 	{
+		dust = GetComponentInChildren<ParticleSystem> ();
 		if (dust != null)
 		{
-			dust = GetComponentInChildren<ParticleSystem> ();
 			dust.transform.position = center;
 			dust.transform.LookAt (Camera.main.transform.position);
 			var dustShape = dust.shape;

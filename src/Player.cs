@@ -79,10 +79,7 @@ public class Player : Character {
 			if(waypointDest.manualSwitch != null) {
 				Vector3 switchPos = waypointDest.manualSwitch.GetComponentInChildren <MeshRenderer>().transform.position;
 				transform.LookAt (new Vector3 (switchPos.x, transform.position.y, switchPos.z));
-				// This value is overwritten on the next line; GetDirection decides, and for the
-				// own waypoint it yields Right.
 				currentDirection = DirectionUtils.GetDirection (transform.rotation);
-				currentDirection = GetDirection (waypointDest);
 
 				anim.SetTrigger (Animator.StringToHash ("Switch"));
 				waypointDest.manualSwitch.Activate ();

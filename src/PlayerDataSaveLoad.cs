@@ -156,6 +156,8 @@ public class PlayerDataSaveLoad {
 			} catch (IOException) {
 				Debug.Log ("Couldn't write the file to " + GetPersistentDataPath ());
 				string internalPath = GetWritableInternalPath (); 
+				// Without an internal path this save is lost, as the log says, and no empty path is stored.
+				if (internalPath == string.Empty) return;
 				PlayerPreferences.SetCannotWriteToPersistentDataPath (true);
 				PlayerPreferences.SetInternalDataPath (internalPath);
 				using (FileStream fstream = new FileStream(internalPath + "/" + PlayerDataFileName, FileMode.Create, FileAccess.Write))  

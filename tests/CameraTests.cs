@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -37,6 +38,37 @@ public class CameraTests
 		Session.Tap(0, 1);
 		Session.Settle();
 		Assert.Contains("hero: Knight at (0,1)", Session.State(false));
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void MenuIntroEasesPositionAndFieldOfViewInStep()
+	{
+		// A main menu with a hero past the view's margin, so that its intro moves the camera.
+		TestGame.Fresh();
+		Host.SetBuildSettings(() =>
+		{
+			var b = new LevelBuilder();
+			b.Tile(10, 0);
+			b.Hero(10, 0, Knight, Direction.Up);
+			Scenes.Managers(Vector3.zero, 5f, new List<Vector3>(), true);
+		});
+		SceneManager.LoadScene(0);
+		Host.Frame();
+		Host.Frame();
+		Assert.True(GameManager.DoLevelIntro);
+		Vector3 start = Cam.transform.position;
+		var seen = new List<Vector3>();
+		for (int i = 0; i < 1200 && GameManager.DoLevelIntro; i++)
+		{
+			Host.Frame();
+			seen.Add(Cam.transform.position);
+		}
+
+		Vector3 end = Cam.transform.position;
+		Assert.True((end - start).magnitude > 1f);
+		for (int i = 1; i < seen.Count; i++)
+			Assert.True((seen[i] - end).magnitude <= (seen[i - 1] - end).magnitude + 1e-4f);
 		Assert.Empty(Host.Errors);
 	}
 

@@ -12,19 +12,22 @@ public class MechanismTests
 	{
 		MoveWaypoint bridge = null;
 		Waypoint near = null, below = null;
+		Player hero = null;
 		TestGame.Level(b =>
 		{
 			b.Tile(0, 0); near = b.Tile(1, 0); b.Tile(3, 0);
 			bridge = b.Mover(2, -2, 2, 0);
 			below = b.Tile(2, -3); b.Tile(3, -2);
 			b.Separate(2, -2, 3, -2);
-			b.Lever(0, 0, bridge);
-			b.Hero(0, 0, Knight, Direction.Up);
+			// The handle stands ahead of the hero and a little to its left.
+			b.Lever(0, 0, bridge).GetComponentInChildren<MeshRenderer>().transform.position = new Vector3(-0.2f, 0f, 0.5f);
+			hero = b.Hero(0, 0, Knight, Direction.Right);
 		});
 		Waypoint tile = bridge.GetComponent<Waypoint>();
 
 		Play.Tap(0, 0, 2f);
 		Assert.Contains("sound: leverActivated", Host.Log);
+		Assert.Equal(Direction.Up, Play.Facing(hero));
 		Assert.Equal((2, 0), Play.Cell(bridge));
 		Assert.True(near.waypointRight == tile && tile.waypointLeft == near && tile.waypointRight != null);
 		Assert.Null(below.waypointUp);
