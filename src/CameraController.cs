@@ -80,7 +80,7 @@ public class CameraController : MonoBehaviour {
 
         AdaptToScreenOrientation();
 
-        // During the intro, the FOV narrows each frame and the position moves at a constant speed.
+        // During a level intro, the FOV narrows each frame and the position moves at a constant speed.
         // When the FOV reaches startFOV, both snap to their final values.
         if (GameManager.DoLevelIntro && !introDone) {
 
