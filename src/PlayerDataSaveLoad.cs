@@ -88,7 +88,7 @@ public class PlayerDataSaveLoad {
 		int systemIndex = levelBuildIndex - 1; //from 1-indexed build index to 0-indexed system
 		int byteIndex = systemIndex / 8; //each level is represented with 1 bit, each byte has 8 bits (0-7)
 		int bitIndex = systemIndex % 8; 
-		byte bitByte = (byte)((int)1 << bitIndex); 
+		byte bitByte = (byte)(1 << bitIndex); 
 		return ((playerData.bytes[byteIndex] & bitByte) == bitByte); 
 	}
 
@@ -111,8 +111,7 @@ public class PlayerDataSaveLoad {
 		int systemIndex = clearedLevelBuildIndex - 1; //from 1-indexed build index to 0-indexed system
 		int byteIndex = systemIndex / 8; //each level is represented with 1 bit, each byte has 8 bits (0-7)
 		int bitIndex = systemIndex % 8; 
-		byte bitByte; 
-		bitByte = (byte)((int)1 << bitIndex); 
+		byte bitByte = (byte)(1 << bitIndex); 
 		playerData.bytes[byteIndex] = (byte)(playerData.bytes[byteIndex] | bitByte); 
 	}
 

@@ -283,7 +283,7 @@ public class SoundManager : MonoBehaviour
 	private  void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume, float pitch, float spatialBlend = 1f) {
 		GameObject audioClipTemp = ObjectsPooler.Instance.GetAudioClipTemp ();
 		audioClipTemp.transform.position = position;
-		AudioSource aSource = (AudioSource)audioClipTemp.GetComponent (typeof(AudioSource));
+		AudioSource aSource = audioClipTemp.GetComponent<AudioSource> ();
 		aSource.spatialBlend = spatialBlend;
 		aSource.pitch = pitch;
 		aSource.PlayOneShot (clip, volume * 2f); 
