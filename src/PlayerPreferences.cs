@@ -47,7 +47,7 @@ public static class PlayerPreferences {
 		levelLoadCount ++; 
 		// From the 20th load on, each load tries an ad. The count resets only when an ad was
 		// actually shown, so it keeps trying on every load until one is.
-		if (levelLoadCount >= 20) {
+		if (levelLoadCount >= AdsManager.numberOfLevelLoadsForAd) {
 			if (AdsManager.Instance != null) {
 				bool adShowed = AdsManager.Instance.ShowAd ();
 				if (adShowed) {
