@@ -234,7 +234,7 @@ public abstract class Character : MonoBehaviour {
     }
 
     private void Initialize() {
-        speed = 5;
+        speed = GameManager.GameSpeed;
 		
 		if (startWaypoint == null) {
 			return;

@@ -6,7 +6,7 @@ public class MoveWaypoint : ActivableMonoBehaviour {
 	public Vector3 endPosition;
 	public bool move;
 
-	float speed = 5f;
+	float speed = GameManager.GameSpeed;
 
 	Waypoint waypoint;
 	Vector3 realStartPosition;

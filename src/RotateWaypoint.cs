@@ -7,7 +7,7 @@ public class RotateWaypoint : ActivableMonoBehaviour {
 
 	float targetRotation;
 	float rotationSoFar;
-	float speed = 5f;
+	float speed = GameManager.GameSpeed;
 
 
 	void Awake () {
