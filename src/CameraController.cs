@@ -190,9 +190,9 @@ public class CameraController : MonoBehaviour {
     private void UpdateViewportMargins() {
         // The margin shrinks as the FOV grows, for example landscape at 20 degrees gives 0.5 * 3 /
         // 20 = 0.075 of the viewport.
-        float myTempValue = (screenIsPortaitMode ? 1f : 0.5f) * 3f / myCamera.fieldOfView;
-        viewPortMarginX = myTempValue;
-        viewPortMarginY = myTempValue;
+        float margin = (screenIsPortaitMode ? 1f : 0.5f) * 3f / myCamera.fieldOfView;
+        viewPortMarginX = margin;
+        viewPortMarginY = margin;
     }
 
     private Vector3 GetCameraPositionFocusedOnWorldPosition(Vector3 worldPosition) {

@@ -105,15 +105,14 @@ public class LevelArea : MonoBehaviour
 			Vector3 currentProjection;
 			float currentProjectionDist;
 			float minimalDist = float.MaxValue;
-			var pointCount2 = hullPoints.Count;
 			// Check projection
-			for (int i = 0; i < pointCount2; ++i) 
+			for (int i = 0; i < pointCount; ++i) 
 			{
-				currentProjection = hullPoints [i] + Vector3.Project (worldPoint - hullPoints [i], hullPoints [(i + 1) % pointCount2] - hullPoints [i]);
+				currentProjection = hullPoints [i] + Vector3.Project (worldPoint - hullPoints [i], hullPoints [(i + 1) % pointCount] - hullPoints [i]);
 				// Keeps the projection only if it lies strictly between the edge's ends, where the
 				// vectors to them point opposite ways. With the square (0,0,0), (1,0,0), (1,0,1),
 				// (0,0,1) and point (2,0,0.5), this gives (1,0,0.5).
-				if (Vector3.Dot(hullPoints [i] - currentProjection, hullPoints [(i + 1) % pointCount2] - currentProjection) < 0)
+				if (Vector3.Dot(hullPoints [i] - currentProjection, hullPoints [(i + 1) % pointCount] - currentProjection) < 0)
 				{
 					currentProjectionDist = (worldPoint - currentProjection).sqrMagnitude;
 					if (currentProjectionDist < minimalDist) 
@@ -122,13 +121,13 @@ public class LevelArea : MonoBehaviour
 						projection = currentProjection;
 						gizmoProjectionFound = projection;
 						gizmoProjectedLineStart = hullPoints [i];
-						gizmoProjectedLineEnd = hullPoints [(i + 1) % pointCount2];
+						gizmoProjectedLineEnd = hullPoints [(i + 1) % pointCount];
 					}
 				}
 			}
 
 			// Check points
-			for (int i = 0; i < pointCount2; ++i)
+			for (int i = 0; i < pointCount; ++i)
 			{
 				currentProjectionDist = (worldPoint - hullPoints [i]).sqrMagnitude;
 
@@ -335,7 +334,7 @@ public class LevelArea : MonoBehaviour
 	private float GetRadius(Vector3 center, List<Vector3> polygon)
 	{
 		Vector3 worldPoint;
-		float squaredWorldPoint = 0.0f;
+		float maxSquaredDistance = 0.0f;
 		int length = polygon.Count;
 		int i = 0;
 		
@@ -343,12 +342,12 @@ public class LevelArea : MonoBehaviour
 		{
 			worldPoint = polygon [i];
 			
-			if ((center - worldPoint).sqrMagnitude > squaredWorldPoint) 
+			if ((center - worldPoint).sqrMagnitude > maxSquaredDistance) 
 			{
-				squaredWorldPoint = (center - worldPoint).sqrMagnitude;
+				maxSquaredDistance = (center - worldPoint).sqrMagnitude;
 			}
 		}
 		
-		return Mathf.Sqrt(squaredWorldPoint);
+		return Mathf.Sqrt(maxSquaredDistance);
 	}
 }
