@@ -70,7 +70,6 @@ public class GameTitleColorAnimator : MonoBehaviour
     {
         // Alpha is dropped; each channel becomes two uppercase hex digits, so 255, 128, 0 gives
         // #FF8000.
-        string hex = "#" + color.r.ToString("X2") + color.g.ToString("X2") + color.b.ToString("X2");
-        return hex;
+        return "#" + color.r.ToString("X2") + color.g.ToString("X2") + color.b.ToString("X2");
     }
 }

@@ -18,7 +18,7 @@ public class MoveThrownObject : MonoBehaviour {
 			if(effectAtDestinationPrefab != null) {
 				GameObject instance = Instantiate (effectAtDestinationPrefab);
 				instance.transform.position = targetPosition + 0.2f * (startPosition - targetPosition).normalized;
-				Destroy (instance.gameObject, 1f);
+				Destroy (instance, 1f);
 			}
 		}
 	}

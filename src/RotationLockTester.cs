@@ -29,8 +29,7 @@ public class RotationLockTester : MonoBehaviour
 
     private void InitLandscapeSupport()
     {
-        bool landscapeSupported = false;
-        landscapeSupported = AndroidRotationLockUtil.AllowAutorotation();
+        bool landscapeSupported = AndroidRotationLockUtil.AllowAutorotation();
 
         // Portrait is always allowed. The other orientations follow AllowAutorotation.
         Screen.autorotateToPortrait = true;

@@ -47,7 +47,7 @@ public class Switch : MonoBehaviour {
 	}
 
 	public float GetDisplacementY () {
-		float y = transform.GetChild (0).transform.position.y;
+		float y = transform.GetChild (0).position.y;
 		// Surface height of the first child plus 0.034 for standing on it.
 		return y + 0.034f;
 	}
